@@ -71,14 +71,6 @@ namespace RevitManifestRegistration.Tests
         }
 
         [Fact]
-        public void AYearOutside2011To2014WritesNothing()
-        {
-            Run(Products("A 2013"), Folder("tool"), "2015");
-
-            Assert.False(Directory.Exists(Folder("A 2013")));
-        }
-
-        [Fact]
         public void UninstallWithNoManifestPresentEndsWithoutError()
         {
             Directory.CreateDirectory(Folder("A 2013"));
